@@ -39,9 +39,9 @@ namespace KNmFirplBD
         private string g_valueB;
 
         /// <summary>
-        /// Failures are mapped to COMException for the COM client. Communication and timeout
-        /// failures are retried once after reconnecting, and the retry's own exceptions are not
-        /// caught here.
+        /// Failures are mapped to COMException for the COM client. Communication failures are
+        /// retried once after reconnecting, and the retry's own exceptions are not caught here. A
+        /// timeout is not retried, because the server may already have applied the delta.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -77,18 +77,9 @@ namespace KNmFirplBD
                     return objeto;
                 }
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                object objeto = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (objeto == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return objeto;
-                }
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -523,7 +514,8 @@ namespace KNmFirplBD
 
         /// <summary>
         /// The retry path casts pDataIN again, because the locals from the try block are out of
-        /// scope in the catch blocks.
+        /// scope in the catch blocks. A timeout is not retried, because the statement may already
+        /// have run.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out String pStError)
         {
@@ -554,16 +546,9 @@ namespace KNmFirplBD
                 return lRetorno;
 
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-
-                object[] lDataIN = (Object[])pDataIN;
-                object[] lDataOut;
-                int lRetorno = com.EjecutarSQL(lDataIN, out lDataOut, out pStError);
-                pDataOUT = lDataOut;
-
-                return lRetorno;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -577,25 +562,28 @@ namespace KNmFirplBD
         }
         /// <summary>
         /// Rebuilds the channel from the stored values and logs in with the stored payload. A
-        /// return code of 1 is treated as a failed login and its error text is thrown. If the login
-        /// itself fails to connect, it returns 0, so the retry goes ahead on a channel that is not
-        /// logged in.
+        /// return code of 1 is treated as a failed login and its error text is thrown, and so is a
+        /// failure to connect, which ProgramLogin returns as 0 with a boxed 0 for the data.
         /// </summary>
         private void InicializaServer()
         {
             Set_Appserver(this.g_valueA, this.g_valueB);
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
                 throw new COMException(g_Txterror);
             }
         }
         /// <summary>
-        /// The previous channel is replaced without being closed.
+        /// The previous channel is aborted, not closed, because it may have lost its session.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new KactusDiscovery.ServiceWrapper<AppServerBridge.ServiceReference.IKNmFirplWCF>(valueA, valueB).Channel;
         }
 

@@ -191,17 +191,24 @@ namespace KNmFirplBD.Tests
             int recsOut;
             Assert.Equal("1;Ana", Leer("reconexion", DBNull.Value, out recsOut));
 
-            Reiniciar();
+            // A write or statement whose reply timed out may already have run, so it is not sent
+            // again; like Generic, it shows the inactivity message and the client logs in again.
             object datos;
-            Assert.Equal(1, firpl.EjecutarSQL(new object[] { "select 1" }, out datos, out error));
+            Action[] llamadas = {
+                () => Agregar("reconexion", "2;Luis"),
+                () => firpl.EjecutarSQL(new object[] { "select 1" }, out datos, out error),
+                () => firpl.Generic(DBNull.Value, out datos) };
+            foreach (Action llamada in llamadas)
+            {
+                Reiniciar();
+                COMException falla = Assert.Throws<COMException>(llamada);
+                Assert.Contains("El tiempo de inactividad ha sido superado", falla.Message);
+                firpl.Set_Appserver("127.0.0.1", puerto.ToString());
+                Login(out error);
+            }
+            Assert.Equal("1;Ana", Leer("reconexion", DBNull.Value, out recsOut));
 
-            Reiniciar();
-            COMException falla = Assert.Throws<COMException>(() => firpl.Generic(DBNull.Value, out datos));
-            Assert.Contains("El tiempo de inactividad ha sido superado", falla.Message);
-
-            // The client logs in again after that message; then the server goes away for good.
-            firpl.Set_Appserver("127.0.0.1", puerto.ToString());
-            Login(out error);
+            // Then the server goes away for good.
             host.Abort();
             Assert.Equal(0, Login(out error));
             Assert.NotEqual("", error);
