@@ -14,7 +14,7 @@ namespace KNmFirplBD
          /// <summary>
          /// This must be called first, since every other member uses the channel it creates.
          /// </summary>
-         void Set_Appserver(string valueA, string valueB);
+         void Set_Appserver(string server, string port);
 
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
  

@@ -32,11 +32,11 @@ namespace KNmFirplBD
         private Object g_data_out;
         private string g_Txterror;
         /// <summary>
-        /// The two values last given to Set_Appserver, reused by InicializaServer to rebuild the
-        /// channel.
+        /// The server and port last given to Set_Appserver, reused by InicializaServer to rebuild
+        /// the channel.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_port;
 
         /// <summary>
         /// Failures are mapped to COMException for the COM client. Communication failures are
@@ -567,7 +567,7 @@ namespace KNmFirplBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(this.g_valueA, this.g_valueB);
+            Set_Appserver(this.g_server, this.g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
                 throw new COMException(g_Txterror);
@@ -576,15 +576,15 @@ namespace KNmFirplBD
         /// <summary>
         /// The previous channel is aborted, not closed, because it may have lost its session.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_port = port;
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new KactusDiscovery.ServiceWrapper<AppServerBridge.ServiceReference.IKNmFirplWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<AppServerBridge.ServiceReference.IKNmFirplWCF>(server, port).Channel;
         }
 
         public void Dispose()
