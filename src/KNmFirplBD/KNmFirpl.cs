@@ -308,11 +308,11 @@ namespace KNmFirplBD
                 // This is stored before the cast, so even a failed login attempt replaces the
                 // payload used when reconnecting.
                 this.g_data_in = p_data_in;  // Para reconectar
-                Object[] lData = (Object[])p_data_in;
-                object[] lData2;
-                int lRetorno = com.ProgramLogin(lData, out lData2, out p_txtError);
+                Object[] lDataIN = (Object[])p_data_in;
+                object[] lDataOUT;
+                int lRetorno = com.ProgramLogin(lDataIN, out lDataOUT, out p_txtError);
 
-                p_data_out = lData2;
+                p_data_out = lDataOUT;
                 return lRetorno;
             }
             catch (FaultException ex)
