@@ -104,8 +104,7 @@ namespace KNmFirplBD
             }
 
             object[] lDataIN;
-            // DBNull has already been replaced above, so only the array test decides here.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 lDataIN = ((Object[])Params);    
             }
@@ -321,13 +320,13 @@ namespace KNmFirplBD
             }
             catch (CommunicationException e)
             {
-                p_data_out = (Object)0;
+                p_data_out = 0;
                 p_txtError = e.Message;
                 return 0;
             }
             catch (TimeoutException e)
             {
-                p_data_out = (Object)0;
+                p_data_out = 0;
                 p_txtError = e.Message;
                 return 0;
             }
@@ -438,7 +437,7 @@ namespace KNmFirplBD
 
                 object[] lDataOut;
                 com.BuscarPathProgramaArreglo(lArrPrograma, pStParams, pStTipUsua, pStCodUsua, out lDataOut);
-                pDataOUT = (Object)lDataOut;
+                pDataOUT = lDataOut;
             }
             catch (FaultException ex)
             {
@@ -464,9 +463,7 @@ namespace KNmFirplBD
             {
                 object[] lDataIN = (Object[])pDataIN;
                 
-                int lRetorno;
-                lRetorno = com.GenerarRMT(lDataIN);
-                return lRetorno;
+                return com.GenerarRMT(lDataIN);
             }
             catch (FaultException ex)
             {
